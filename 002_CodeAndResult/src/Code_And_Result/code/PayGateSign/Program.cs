@@ -1,0 +1,6 @@
+namespace PayGateSign
+{
+    public class Program
+    {
+    }
+}
