@@ -1,5 +1,5 @@
 using System;
-using com.brireto.api.exceptions;
+using com.brireto.api.exception;
 using com.brireto.api.extend;
 using com.brireto.api.log;
 namespace com.brireto.api.util

@@ -11,36 +11,9 @@ namespace com.brireto.api.util
     /// 生成明文或者签名的类
     /// </summary>
 
-    public class PlainUtil
+    public partial class PlainUtil
     {
         private static ILogger log = LogManager.getLogger();
-
-        /// <summary>
-        /// 组明文和签名数据
-        /// </summary>
-        /// <param name="obj"></param>
-        /// <returns></returns>
-        public static Hashtable makePlain(Object obj)
-        {
-            Hashtable retHt = new Hashtable();
-
-            //获得Hashtable对象.
-            Hashtable ht = DataUtil.getData(obj);
-
-            //转换成LinkedHashMap并去掉sign字段
-            LinkedHashMap map = getMap(ht);
-            //生成明文
-            String plain = StringUtil.getPlainByAnd(map);
-            //生成签名
-
-            String sign = SignUtil.sign(plain);
-            log.debug("签名串：" + sign);
-
-            retHt.Add(Const.PLAIN, plain);
-            retHt.Add(Const.SIGN, sign);
-
-            return retHt;
-        }
 
         /// <summary>
         /// 解析返回数据出明文和签名
@@ -70,45 +43,6 @@ namespace com.brireto.api.util
             return retHt;
 
 
-        }
-
-        /// <summary>
-        /// 解析获得通知数据
-        /// </summary>
-        /// <param name="obj"></param>
-        /// <param name="deleteKeySIGNFlag"></param>
-        /// <returns></returns>
-        public static Hashtable notifyPlain(Object obj, Boolean deleteKeySIGNFlag)
-        {
-            Hashtable retHt = new Hashtable();
-            //获得Hashtable对象.
-            Hashtable ht = DataUtil.getData(obj);
-
-            String sign = ht[Const.SIGN].ToString();
-            ht.Remove(Const.SIGN);
-            //转换成LinkedHashMap并去掉sign字段
-            LinkedHashMap map = new LinkedHashMap();
-            Object[] hashTableKeyArray = new Object[ht.Keys.Count];
-            ht.Keys.CopyTo(hashTableKeyArray, 0);
-            Object obj_temp;
-            foreach (Object obj_key in hashTableKeyArray)
-            {
-                obj_temp = ht[obj_key];
-                if (obj_temp != null)
-                {
-                    map.put(obj_key, obj_temp);
-                }
-            }
-            //生成明文
-            String plain = StringUtil.getPlainByAnd(map);
-
-
-            log.info("明文串：" + plain);
-
-            retHt.Add(Const.PLAIN, plain);
-            retHt.Add(Const.SIGN, sign);
-
-            return retHt;
         }
 
         private static LinkedHashMap getMap(Hashtable ht)

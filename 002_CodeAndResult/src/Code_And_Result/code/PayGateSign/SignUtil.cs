@@ -8,7 +8,7 @@ namespace com.brireto.api.util
     /// 生成签名工具类
     /// </summary>
 
-    public class SignUtil
+    public partial class SignUtil
     {
         private static ILogger log = LogManager.getLogger();
         /// <summary>
@@ -23,18 +23,6 @@ namespace com.brireto.api.util
             String sign = SignatureAPI.signature(plain, SysConfig.getConfig("mer.prikey.path").ToString());
 
             return Base64.encode(sign);
-        }
-
-        /// <summary>
-        /// 验证签名是否正确
-        /// </summary>
-        /// <param name="plain"></param>
-        /// <param name="sign"></param>
-        /// <returns></returns>
-        public static bool verify(String plain, String sign)
-        {
-
-            return SignatureAPI.verifysignature(plain, Base64.decode(sign), SysConfig.getConfig("plat.cert.path").ToString());
         }
 
     }

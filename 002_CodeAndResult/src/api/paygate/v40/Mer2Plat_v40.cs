@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using com.brireto.api.common;
-using com.brireto.api.exceptions;
+using com.brireto.api.exception;
 using com.brireto.api.util;
 using com.brireto.api.log;
 

@@ -13,7 +13,7 @@ namespace com.brireto.api.util
 	/// 类名称：PlainUtil
 	/// 类描述：明文生成类
 	/// </summary>
-    public class PlainUtil
+    public partial class PlainUtil
     {
         private static ILogger log_ = LogManager.getLogger();
 

@@ -11,7 +11,7 @@ namespace com.brireto.api.util
 	/// 类描述：
 	/// 功能：数字签名工具，负责对个平台报文验签与加签
     /// </summary>
-	public class SignUtil
+	public partial class SignUtil
     {
         private static ILogger log_ = LogManager.getLogger();
         private static string pkSuffix = ".mer.prikey.path";
