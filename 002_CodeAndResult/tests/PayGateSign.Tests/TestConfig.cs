@@ -2,7 +2,12 @@ using System;
 using System.IO;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
+using System.Linq;
 using System.Text;
+using Org.BouncyCastle.Asn1.Pkcs;
+using Org.BouncyCastle.Crypto.Encodings;
+using Org.BouncyCastle.Crypto.Engines;
+using Org.BouncyCastle.Crypto.Parameters;
 
 namespace PayGateSign.Tests
 {
@@ -50,6 +55,37 @@ namespace PayGateSign.Tests
                 path = write(null);
                 Environment.SetEnvironmentVariable("UMPAYCONFIG", path);
             }
+        }
+
+        /// <summary>
+        /// 平台的签名 (平台私钥, SHA1withRSA, Base64)
+        /// </summary>
+        public static string platSign(string plain)
+        {
+            return SignatureAPI.signature(plain, Path.Combine(Keys, "plat.key.der"));
+        }
+
+        /// <summary>
+        /// 用平台私钥解密 (RSA PKCS#1 v1.5, Base64 密文)
+        /// </summary>
+        public static string platDecrypt(string data)
+        {
+            Pkcs1Encoding rsa = new Pkcs1Encoding(new RsaEngine());
+            rsa.Init(false, new RsaPrivateCrtKeyParameters(
+                RsaPrivateKeyStructure.GetInstance(File.ReadAllBytes(Path.Combine(Keys, "plat.key.der")))));
+            byte[] bytes = Convert.FromBase64String(data);
+            return Encoding.Default.GetString(rsa.ProcessBlock(bytes, 0, bytes.Length));
+        }
+
+        /// <summary>
+        /// 字段按名称排序, 以 key=value 用 &amp; 连接
+        /// </summary>
+        public static string sorted(params string[] pairs)
+        {
+            string[] names = pairs.Select(pair => pair.Substring(0, pair.IndexOf('='))).ToArray();
+            string[] items = (string[])pairs.Clone();
+            Array.Sort(names, items);
+            return string.Join("&", items);
         }
 
         /// <summary>

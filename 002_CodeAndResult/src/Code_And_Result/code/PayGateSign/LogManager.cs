@@ -39,6 +39,7 @@ namespace com.brireto.api.log
         public static void setLogger(ILogger logger_)
         {
             logger = logger_;
+            init = bool.TrueString;
         }
     }
 }
