@@ -312,7 +312,7 @@ namespace PagerComponent
         /// <summary>
         /// 是否在Header显示分页
         /// </summary>
-        [Description("是否头部有分页栏"), Category("分页控制"), DefaultValue(true)]
+        [Description("是否头部有分页栏"), Category("分页控制"), DefaultValue(false)]
         public bool HeaderPager
         {
             get { return _HeaderPager; }
@@ -370,6 +370,8 @@ namespace PagerComponent
         {
             get
             {
+                if (PageViewSize == 0)//每页大小未设置时全部数据在一页
+                    return PageRowCount > 0 ? 1 : 0;
                 int viewCount = PageRowCount % PageViewSize != 0 ? PageRowCount / PageViewSize + 1 : PageRowCount / PageViewSize;
                 return viewCount;
             }
@@ -915,14 +917,14 @@ namespace PagerComponent
                     {
                         PagedDataSource pds = new PagedDataSource();
                         pds.AllowPaging = true;
-                        if (object.Equals(value.GetType(), typeof(System.Data.DataTable)))
+                        if (value is System.Data.DataTable)
                         {
                             System.Data.DataTable dt = (System.Data.DataTable)value;
                             pds.DataSource = dt.DefaultView;
                             SetPagedDataSource(ref pds);
                             this.PageRowCount = dt.Rows.Count;
                         }
-                        else if (object.Equals(value.GetType(), typeof(System.Data.DataView)))
+                        else if (value is System.Data.DataView)
                         {
                             System.Data.DataView dv = (System.Data.DataView)value;
                             pds.DataSource = dv;
@@ -946,6 +948,8 @@ namespace PagerComponent
                 catch
                 {
                     base.DataSource = null;
+                    if (value != null)
+                        throw;
                 }
             }
         }
@@ -1051,11 +1055,13 @@ namespace PagerComponent
                     }
                 }
 
-                ChangePageIndex(this, e);
+                if (ChangePageIndex != null)
+                    ChangePageIndex(this, e);
             }
             else
             {
-                ChangePageIndex(this, e);
+                if (ChangePageIndex != null)
+                    ChangePageIndex(this, e);
             }
         }
         #endregion
@@ -1069,6 +1075,9 @@ namespace PagerComponent
         public bool LoadPostData(string postDataKey, System.Collections.Specialized.NameValueCollection postCollection)
         {
             string s = postCollection[postDataKey];
+            //头部与底部分页栏的跳页框同名,取填了值的那个
+            foreach (string value in postCollection.GetValues(postDataKey) ?? new string[0])
+                if (value != "") { s = value; break; }
             string currentVal = this.Text;
             if (string.IsNullOrEmpty(currentVal) || s != currentVal)
             {

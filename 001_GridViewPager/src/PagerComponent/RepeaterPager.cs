@@ -522,7 +522,7 @@ namespace PagerComponent
         private bool _AllowPagerable = true;
 
         [Category("分页控制")]
-        [DefaultValue(true)]
+        [DefaultValue(false)]
         [Description("是否头部有分页栏")]
         public bool HeaderPager
         {
@@ -601,6 +601,8 @@ namespace PagerComponent
         {
             get
             {
+                if (PageViewSize == 0)//每页行数未设置时全部行在一页
+                    return PageRowCount > 0 ? 1 : 0;
                 return PageRowCount % PageViewSize != 0 ? (PageRowCount / PageViewSize + 1) : (PageRowCount / PageViewSize);
             }
         }
@@ -731,14 +733,14 @@ namespace PagerComponent
                     {
                         var pds = new PagedDataSource { AllowPaging = true };
 
-                        if (Equals(value.GetType(), typeof(DataTable)))
+                        if (value is DataTable)
                         {
                             var dt = (DataTable)value;
                             pds.DataSource = dt.DefaultView;
                             SetPagedDataSource(ref pds);
                             PageRowCount = dt.Rows.Count;
                         }
-                        else if (Equals(value.GetType(), typeof(DataView)))
+                        else if (value is DataView)
                         {
                             var dv = (DataView)value;
                             pds.DataSource = dv;
@@ -763,6 +765,8 @@ namespace PagerComponent
                 catch
                 {
                     base.DataSource = null;
+                    if (value != null)
+                        throw;
                 }
             }
         }
@@ -785,6 +789,9 @@ namespace PagerComponent
         public bool LoadPostData(string postDataKey, NameValueCollection postCollection)
         {
             string next = postCollection[postDataKey];
+            //头部与底部分页栏的跳页框同名,取填了值的那个
+            foreach (string value in postCollection.GetValues(postDataKey) ?? new string[0])
+                if (value != "") { next = value; break; }
             string curr = Text;
             if (string.IsNullOrEmpty(curr) || (next != curr))
             {

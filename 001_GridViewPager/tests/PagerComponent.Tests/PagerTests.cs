@@ -86,6 +86,21 @@ namespace PagerComponent.Tests
                 Assert.DoesNotContain("r05", html);
                 Assert.DoesNotContain("r11", html);
             }
+
+            // 强类型 DataTable (DataTable 的子类) 同样分页
+            dynamic typed = adonet(type, 1);
+            bind(typed, typedRows());
+            Assert.Equal(23, typed.PageRowCount);
+            Assert.Contains("r06", Pagers.render(typed));
+        }
+
+        private class TypedTable : DataTable { }
+
+        private static DataTable typedRows()
+        {
+            DataTable table = new TypedTable();
+            table.Merge(Pagers.rows(1, 23));
+            return table;
         }
 
         [Theory, MemberData(nameof(Controls))]
@@ -112,6 +127,14 @@ namespace PagerComponent.Tests
             Assert.Contains("r11", html);
             Assert.Contains("r15", html);
             Assert.Contains("第3页/共5页/每页5条/共23条", html);
+
+            // 未设置 PageViewSize: 全部行在一页
+            dynamic whole = Pagers.create(type);
+            whole.PageRowCount = 23;
+            bind(whole, Pagers.rows(1, 23));
+            html = Pagers.render(whole);
+            Assert.Equal(1, whole.PageViewCount);
+            Assert.Contains("r23", html);
         }
 
         [Theory, MemberData(nameof(Controls))]
@@ -198,6 +221,12 @@ namespace PagerComponent.Tests
             Assert.Contains("第4页/共5页", html);
             Assert.Contains("r16", html);
             Assert.DoesNotContain("r15", html);
+
+            // 页面未订阅 ChangePageIndex 时同样翻页
+            dynamic alone = adonet(type, 0);
+            bind(alone, table);
+            post(alone, "pager$1");
+            Assert.Equal(1, alone.PageViewIndex);
         }
 
         [Theory, MemberData(nameof(Controls))]
@@ -222,6 +251,14 @@ namespace PagerComponent.Tests
 
             Assert.Equal(new[] { 2, 2, 2, 4 }, changes);
             Assert.Contains("r21", Pagers.render(pager));
+
+            // 头部与底部各有一个跳页框 (同名): 填了的那个生效
+            NameValueCollection both = new NameValueCollection();
+            both.Add(pager.UniqueID, "2");
+            both.Add(pager.UniqueID, "");
+            ((IPostBackDataHandler)pager).LoadPostData(pager.UniqueID, both);
+            post(pager, "jump$");
+            Assert.Equal(1, pager.PageViewIndex);
         }
 
         [Theory, MemberData(nameof(Controls))]

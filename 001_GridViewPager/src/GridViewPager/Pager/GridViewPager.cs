@@ -394,7 +394,7 @@ namespace PagerComponent
          /// <summary>
          /// 是否开启头部分页栏
          /// </summary>
-         [DefaultValue(true)]
+         [DefaultValue(false)]
          [Category("分页控制")]
          [Description("是否头部有分页栏")]
          public bool HeaderPager
@@ -455,7 +455,12 @@ namespace PagerComponent
          [DefaultValue(1)]
          public int PageViewCount
          {
-            get { return (PageRowCount % PageViewSize == 0)  ? (PageRowCount/PageViewSize) : (PageRowCount/PageViewSize)+1; }
+            get
+            {
+                if (PageViewSize == 0)//每页行数未设置时全部行在一页
+                    return PageRowCount > 0 ? 1 : 0;
+                return (PageRowCount % PageViewSize == 0)  ? (PageRowCount/PageViewSize) : (PageRowCount/PageViewSize)+1;
+            }
          }
 
          /// <summary>
@@ -818,6 +823,9 @@ namespace PagerComponent
         public bool LoadPostData(string postDataKey, NameValueCollection postCollection)
         {
             string text = postCollection[postDataKey];
+            //头部与底部分页栏的跳页框同名,取填了值的那个
+            foreach (string value in postCollection.GetValues(postDataKey) ?? new string[0])
+                if (value != "") { text = value; break; }
             string b = this.Text;
             if ((b == null) || (text != b))
             {
@@ -1186,14 +1194,14 @@ namespace PagerComponent
                    {
                        PagedDataSource pds = new PagedDataSource();
                        pds.AllowPaging = true;
-                       if (value.GetType().Equals(typeof(DataTable)))
+                       if (value is DataTable)
                        {
                            DataTable table = (DataTable)value;
                            pds.DataSource = table.DefaultView;
                            SetPagedDataSource(ref pds);
                            PageRowCount = table.Rows.Count;
                        }
-                       else if (value.GetType().Equals(typeof(DataView)))
+                       else if (value is DataView)
                        {
                            DataView view = (DataView)value;
                            pds.DataSource = view;
@@ -1218,6 +1226,8 @@ namespace PagerComponent
                catch
                {
                    base.DataSource = null;
+                   if (value != null)
+                       throw;
                }
            }
        }
