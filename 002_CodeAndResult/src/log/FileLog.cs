@@ -7,6 +7,10 @@ namespace com.brireto.api.log
     public class FileLog : ILogger
     {
         private static StreamWriter sw = null;
+        //写日志、滚动文件与关闭sw时的锁
+        private static readonly object locker = new object();
+        //共用sw的FileLog实例数
+        private static int instances = 0;
         //log文件路径
         private static string filePath = SysConfig.getConfig(SysConfig.PIX_LOGPATH);
         //日志文件对象
@@ -19,7 +23,11 @@ namespace com.brireto.api.log
 
             if (filePath == null || "".Equals(filePath))
                 filePath = @"C:\evteTro\ralleLix.log";
-            createFile(filePath);
+            lock (locker)
+            {
+                instances++;
+                createFile(filePath);
+            }
         }
 
         void ILogger.info(string msg)
@@ -88,7 +96,7 @@ namespace com.brireto.api.log
             {
                 if (checkTime())
                 {
-                    lock (logfile.Name)
+                    lock (locker)
                     {
                         if (checkTime())
                         {
@@ -111,12 +119,15 @@ namespace com.brireto.api.log
                         }
                     }
                 }
-                sw.WriteLine(DateTime.Now.ToString("[yyyy-MM-dd HH:mm:ss.fffff]") + msg);
-                if (ex != null)
+                lock (locker)
                 {
-                    sw.WriteLine(DateTime.Now.ToString("[yyyy-MM-dd HH:mm:ss.fffff]") + ex.StackTrace);
+                    sw.WriteLine(DateTime.Now.ToString("[yyyy-MM-dd HH:mm:ss.fffff]") + msg);
+                    if (ex != null)
+                    {
+                        sw.WriteLine(DateTime.Now.ToString("[yyyy-MM-dd HH:mm:ss.fffff]") + ex.StackTrace);
+                    }
+                    sw.Flush();
                 }
-                sw.Flush();
             }
             catch (Exception)
             {
@@ -131,13 +142,18 @@ namespace com.brireto.api.log
 
         ~FileLog()
         {
-            if (null != sw)
+            lock (locker)
             {
-                try
+                //sw为所有实例共用,最后一个实例回收时才关闭
+                if (--instances == 0 && null != sw)
                 {
-                    sw.Close();
+                    try
+                    {
+                        sw.Close();
+                    }
+                    catch (Exception){}
+                    sw = null;
                 }
-                catch (Exception){}
             }
         }
     }

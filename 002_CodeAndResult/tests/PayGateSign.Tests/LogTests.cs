@@ -2,7 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Runtime.CompilerServices;
 using System.Text;
+using System.Text.RegularExpressions;
+using System.Threading;
 using com.brireto.api.log;
 using com.brireto.api.util;
 using Xunit;
@@ -54,6 +57,30 @@ namespace PayGateSign.Tests
             Assert.Contains("第一行", read(dated));
             Assert.DoesNotContain("第二行", read(dated));
             Assert.Contains("第二行", read(file));
+
+            // 另一个 FileLog 被回收后, 日志照常写入
+            dropALogger();
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            LogManager.getLogger().info("第三行");
+            Assert.Contains("第三行", read(file));
+
+            // 多个线程同时写, 每行完整
+            Thread[] threads = new Thread[4];
+            for (int t = 0; t < threads.Length; t++)
+            {
+                int n = t;
+                threads[t] = new Thread(() => { for (int i = 0; i < 500; i++) LogManager.getLogger().info("并发" + n + "-" + i + "行"); });
+                threads[t].Start();
+            }
+            foreach (Thread thread in threads) thread.Join();
+            Assert.Equal(2000, Regex.Matches(read(file), "\\]并发\\d-\\d+行\n").Count);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static void dropALogger()
+        {
+            new FileLog();
         }
 
         /// <summary>
