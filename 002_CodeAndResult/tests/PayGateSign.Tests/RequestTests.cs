@@ -63,6 +63,14 @@ namespace PayGateSign.Tests
             Assert.Equal(SysConfig.getConfig("plat.url") + "/spay/pay/payservice.do", post.Url);
             Assert.Equal("6222000011112222", check(post.Field));
             Assert.Equal("6222000011112222", check(Mer2Plat_v40.ReqDataByPost(order()).Field));
+
+            // 调用方的数据不被改动, 可再次使用
+            Hashtable mine = order();
+            Mer2Plat_v40.ReqDataByPost(mine);
+            Mer2Plat_v40.ReqDataByGet(mine);
+            Assert.Equal("6222000011112222", check(Mer2Plat_v40.ReqDataByPost(mine).Field));
+            Assert.Equal("6222000011112222", mine["card_id"]);
+            Assert.False(mine.ContainsKey("sign"));
         }
 
         [Fact]

@@ -39,6 +39,10 @@ namespace PayGateSign.Tests
             X509Certificate2 merchant = new X509Certificate2(Path.Combine(TestConfig.Keys, "mer9996.crt"));
             byte[] secret = ((RSACryptoServiceProvider)merchant.PublicKey.Key).Encrypt(Encoding.Default.GetBytes("张三"), false);
             Assert.Equal("张三", SignUtil.decrypt("9996", Convert.ToBase64String(secret)));
+
+            // 私钥文件只可读取时 (此处另有读者只允许读取) 仍可解密
+            using (new FileStream(SysConfig.getConfig("9996.mer.prikey.path"), FileMode.Open, FileAccess.Read, FileShare.Read))
+                Assert.Equal("张三", SignUtil.decrypt("9996", Convert.ToBase64String(secret)));
         }
     }
 }

@@ -52,6 +52,8 @@ namespace com.brireto.api.extend
             StringBuilder sb = new StringBuilder();
             for (int i = 0; i < al.Count; i++)
             {
+                if (i > 0)
+                    sb.Append("&");
                 sb.Append(al[i]).Append("=").Append(ht[al[i]]);
 
             }

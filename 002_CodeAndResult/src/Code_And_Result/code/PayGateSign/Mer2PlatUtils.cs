@@ -146,7 +146,8 @@ namespace com.brireto.api.util
                 throw new ApplicationException("请求参数异常,obj或method为空!");
             }
 
-            Hashtable data = DataUtil.getData(obj);
+            //克隆一份再加密、加签名,不改动调用方的数据
+            Hashtable data = (Hashtable)DataUtil.getData(obj).Clone();
 
             //加密_Start
             StringBuilder sbLog = new StringBuilder();
@@ -183,7 +184,7 @@ namespace com.brireto.api.util
             log_.debug("url=" + url);
 
             // 组装明文及签名串
-            Hashtable makeResult = PlainUtil.makePlain(obj);
+            Hashtable makeResult = PlainUtil.makePlain(data);
             // 明文
             String p = makeResult[Const.PLAIN].ToString();
             //签名

@@ -52,6 +52,7 @@ namespace com.brireto.api.paygate.v40.plat2mer
             catch (Exception ex)
             {
                 log_.info("请求数据分解发生异常" + ex);
+                throw new RetDataException("平台响应数据分解发生异常", ex);
             }
             // 验签名  
             bool deSign = SignUtil.verify(plain, sign);

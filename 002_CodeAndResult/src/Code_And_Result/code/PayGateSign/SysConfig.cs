@@ -94,7 +94,7 @@ namespace com.brireto.api.util
                         Int32 idx = data.IndexOf('=');
                         if (idx == -1)
                             continue;
-                        cfgPanl.Add(data.Substring(0, idx), data.Substring(idx + 1));
+                        cfgPanl[data.Substring(0, idx)] = data.Substring(idx + 1);
 
                     }
 

@@ -122,6 +122,8 @@ namespace com.brireto.api.util
         {
             html = regReplace.Replace(html, "><");
             System.Text.RegularExpressions.Match m = reg.Match(html);
+            if (!m.Success)
+                throw new ApplicationException("待解析数据中没有MobilePayPlatform的META标签");
             html = html.Substring(m.Index);
             int eidx = html.IndexOf("><") + 1;
 

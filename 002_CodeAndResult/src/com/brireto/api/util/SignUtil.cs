@@ -351,7 +351,7 @@ namespace com.brireto.api.util
                 log_.info(filename + "证书文件不存在");
                 return null;
             }
-            Stream keyfile = new FileStream(filename, FileMode.Open); ;
+            Stream keyfile = new FileStream(filename, FileMode.Open, FileAccess.Read); ;
             int length = (int)keyfile.Length;
             byte[] clearBytes = new byte[length];
             keyfile.Seek(0, SeekOrigin.Begin);
