@@ -20,7 +20,7 @@ namespace com.brireto.api.util
             if (dataPanle is Hashtable)
             {
                 Hashtable dpl = (Hashtable) dataPanle;
-                Object dt = dpl[key] as Object;
+                Object dt = dpl[key];
                 if (dt != null)
                 {
                     if (dt is String)

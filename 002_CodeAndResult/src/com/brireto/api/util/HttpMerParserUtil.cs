@@ -162,9 +162,7 @@ namespace com.brireto.api.util
         /// <returns>分解后的字符串数组</returns>
         private static string[] splitMeta(string meta, string splitStr)
         {
-            string[] tmp;
-            tmp = meta.Split(new string[] { splitStr }, StringSplitOptions.None);
-            return tmp;
+            return meta.Split(new string[] { splitStr }, StringSplitOptions.None);
         }
 
         /// <summary>

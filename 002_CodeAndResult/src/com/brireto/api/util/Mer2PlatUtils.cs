@@ -57,7 +57,7 @@ namespace com.brireto.api.util
                 if (dk!=null&&!"".Equals(dk)&&obVal!=null&&!"".Equals(obVal)&&dk.Contains(kit))
                 {
                     sbLog.Append("商户请求数据:").Append(kit).Append(",加密后为：");
-                    encryptStr = SignUtil.RSAEncrypt((String)obVal.ToString().Trim());
+                    encryptStr = SignUtil.RSAEncrypt(obVal.ToString().Trim());
                     sbLog.Append(kit).Append("=").Append(encryptStr);
                     reqData.Remove(kit);
                     reqData.Add(kit, encryptStr);
@@ -165,7 +165,7 @@ namespace com.brireto.api.util
                 if (dk!=null&&!"".Equals(dk)&&obVal!=null&&!"".Equals(obVal)&&dk.Contains(kit))
                 {
                     sbLog.Append("商户请求数据:").Append(kit).Append(",加密后为：");
-                    encryptStr = SignUtil.RSAEncrypt((String)obVal.ToString());
+                    encryptStr = SignUtil.RSAEncrypt(obVal.ToString());
                     sbLog.Append(kit).Append("=").Append(encryptStr);
                     data.Remove(kit);
                     data.Add(kit, encryptStr);

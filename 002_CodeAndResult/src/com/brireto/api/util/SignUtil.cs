@@ -29,8 +29,7 @@ namespace com.brireto.api.util
         public static string RSAEncrypt(string s)
         {
             string xmlPublicKey;
-            string filePath = "";
-            filePath = SysConfig.getConfig(platCertPath);
+            string filePath = SysConfig.getConfig(platCertPath);
             FileInfo keyFile = new FileInfo(filePath);
             // Check the arguments.
             if (!keyFile.Exists)
@@ -84,8 +83,7 @@ namespace com.brireto.api.util
                 {
                     throw new ApplicationException("解析私钥文件" + merKeyFile + "发生异常");
                 }
-                byte[] bEncrypt;
-                bEncrypt = Convert.FromBase64String(data);
+                byte[] bEncrypt = Convert.FromBase64String(data);
                 byte[] dataToDecrypt = rsa.Decrypt(bEncrypt, false);
                 return Encoding.Default.GetString(dataToDecrypt);
             }
@@ -178,8 +176,7 @@ namespace com.brireto.api.util
         /// <returns>验签结果，成功：true，失败：false</returns>
         public static bool verify(string unsign, string sign)
         {
-            string filePath = "";
-            filePath = SysConfig.getConfig(platCertPath);
+            string filePath = SysConfig.getConfig(platCertPath);
             FileInfo keyFile = new FileInfo(filePath);
             // Check the arguments.
             if (!keyFile.Exists)
@@ -190,8 +187,7 @@ namespace com.brireto.api.util
             RSAPKCS1SignatureDeformatter r = new RSAPKCS1SignatureDeformatter(rsa);
             r.SetHashAlgorithm("SHA1");
 
-            byte[] signBytes;
-            signBytes = Convert.FromBase64String(sign);
+            byte[] signBytes = Convert.FromBase64String(sign);
 
             SHA1Managed sha = new SHA1Managed();
             byte[] val = sha.ComputeHash(Encoding.Default.GetBytes(unsign));
@@ -440,7 +436,7 @@ namespace com.brireto.api.util
                 byte[] bytes_modulus = binr.ReadBytes(modsize);
                 if (binr.ReadByte() != 0x02)               //expect an Integer for the exponent data
                     return null;
-                int expbytes = (int)binr.ReadByte();		// should only need one byte for actual exponent data (for all useful values)
+                int expbytes = binr.ReadByte();		// should only need one byte for actual exponent data (for all useful values)
                 byte[] exposnent = binr.ReadBytes(expbytes);
                 if (binr.PeekChar() != -1)
                     return null;

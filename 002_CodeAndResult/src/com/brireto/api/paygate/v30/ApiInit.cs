@@ -50,14 +50,14 @@ namespace com.brireto.api.paygate.v30
             log.info("连接平台地址" + platUrl + "成功!");
 
             //检查私钥文件是否可用
-            if (StringUtil.isNotEmpty(((String)configs["prikey.expand.name"])))
+            if (StringUtil.isNotEmpty((String)configs["prikey.expand.name"]))
             {
-                prikeyExpand=StringUtil.trim((String)configs["prikey.expand.name"]);
+                prikeyExpand=StringUtil.trim(configs["prikey.expand.name"]);
             }
             //检查平台证书文件是否可用
             if (StringUtil.isNotEmpty((String)configs["platcert.expand.name"]))
             {
-                platCertExpand = StringUtil.trim((String)configs["platcert.expand.name"]);
+                platCertExpand = StringUtil.trim(configs["platcert.expand.name"]);
             }
 
             int mkCounter = 0;
@@ -80,7 +80,7 @@ namespace com.brireto.api.paygate.v30
                 throw new Exception("未找到商户私钥配置信息,请检查!");
             }
 
-            String platCertPath = StringUtil.trim(((String)configs["plat.cert.path"]));
+            String platCertPath = StringUtil.trim(configs["plat.cert.path"]);
             checkKey("plat.cert.path", platCertPath, platCertExpand);
             log.info("加载" + platCertPath + "成功!");
             Console.WriteLine("加载" + platCertPath + "成功!");
