@@ -430,13 +430,13 @@ namespace PagerComponent
         /// <returns></returns>
         private string ResolvePhysicalLocation(string path)
         {
-            ISite ss = GetSite();
-            if (ss == null)
+            ISite site = GetSite();
+            if (site == null)
             {
                 return path;
             }
 
-            System.Web.UI.Design.IWebApplication service = (System.Web.UI.Design.IWebApplication)ss.GetService(typeof(System.Web.UI.Design.IWebApplication));
+            System.Web.UI.Design.IWebApplication service = (System.Web.UI.Design.IWebApplication)site.GetService(typeof(System.Web.UI.Design.IWebApplication));
             System.Web.UI.Design.IProjectItem item = service.GetProjectItemFromUrl(path);
             if (item != null)
             {
@@ -480,8 +480,7 @@ namespace PagerComponent
                 string url = this.Page.ResolveUrl(imageurl);
                 if (this.DesignMode)
                 {
-                    string localpath = ResolvePhysicalLocation(url);
-                    url = localpath;
+                    url = ResolvePhysicalLocation(url);
                 }
                 writer.AddAttribute(HtmlTextWriterAttribute.Src, url);
             }
@@ -497,8 +496,7 @@ namespace PagerComponent
         private string ConverImageUrl(string url)
         {
             string webpath = this.Page.ResolveUrl(url);
-            string livepath = ResolvePhysicalLocation(webpath);
-            return livepath;
+            return ResolvePhysicalLocation(webpath);
         }
 
         /// <summary>
@@ -532,12 +530,12 @@ namespace PagerComponent
         private string RenderNumericButton()
         {
             string sbutton = "<ul class=\"pagernum\">";
-            int dValue = ShowNumericButtonAmount;
+            int count = ShowNumericButtonAmount;
             if (PageViewCount == 0)
             {
                 return string.Empty;
             }
-            int endButton = FirstNumericButton + dValue;
+            int endButton = FirstNumericButton + count;
             int remainderIndex = PageViewCount % ShowNumericButtonAmount;
 
             if ((remainderIndex != 0 && PageViewIndex > PageViewCount - remainderIndex - 1 + NumericButtonJumpIndex && PageViewIndex < PageViewCount) || endButton >= PageViewCount)
@@ -568,14 +566,14 @@ namespace PagerComponent
         private string CreateNumericButton(int text, bool show)
         {
             string mybutton = "<li {0}>{1}</li>";
-            string text2 = string.Format(this.NumericButtonFormat.ToString(),(text + 1));
+            string btntext = string.Format(this.NumericButtonFormat.ToString(),(text + 1));
             if (show)
             {
-                mybutton = string.Format(mybutton, "", string.Format("<a href=\"{0}\">{1}</a>", Page.ClientScript.GetPostBackClientHyperlink(this, "pager$" + text.ToString()), text2));
+                mybutton = string.Format(mybutton, "", string.Format("<a href=\"{0}\">{1}</a>", Page.ClientScript.GetPostBackClientHyperlink(this, "pager$" + text.ToString()), btntext));
             }
             else
             {
-                mybutton = string.Format(mybutton, "class=\"" + PageNowCssClass + "\"", text2);
+                mybutton = string.Format(mybutton, "class=\"" + PageNowCssClass + "\"", btntext);
             }
             return mybutton;
         }
@@ -749,7 +747,7 @@ namespace PagerComponent
 
                 string pageinfo=string.Empty;
                 string pagebutton=string.Empty;
-                string numericbutton=string.Empty;
+                string jump=string.Empty;
                 pageinfo = string.Format(mytd, this.PageInfoTDAttr, "&nbsp;&nbsp;" + RenderPageNow() + "/" + RenderPageRow() + "&nbsp;&nbsp;"); ;
                 pagebutton= string.Format(mytd,PageButtonTDAttr, "&nbsp;&nbsp;" + RenderFirst() + "&nbsp;&nbsp;" + RenderBack() + "&nbsp;&nbsp;");
                 if (ShowNumericButton)
@@ -760,7 +758,7 @@ namespace PagerComponent
 
                 if (ShowJumpButton)
                 {
-                    string tjumptext = "class=\"" + PageJumpCssClass + "\"";
+                    string jumpclass = "class=\"" + PageJumpCssClass + "\"";
                     string jumptext = "<input type=\"text\" name=\"" + this.UniqueID + "\" id=\"jumptext\" align=\"absmiddle\" onkeydown=\"return CheckNum(event)\" />";
                     string jumpbutton = "<input type=\"button\" name=\"jumpbutton\" id=\"jumpbutton\" {0} {1}/>";
                     if (JumpButtonType == BUTTON_TYPE.Text)
@@ -772,10 +770,10 @@ namespace PagerComponent
                         jumpbutton = string.Format(jumpbutton, "style=\"background-image: url(" + ConverImageUrl(JumpButtonImage) + ")\"", "onclick=\"" + this.Page.ClientScript.GetPostBackClientHyperlink(this, "jump$") + "\"");
                     }
                     string jumpbar = jumptext + "&nbsp" + jumpbutton;
-                    numericbutton = string.Format(mytd, tjumptext, jumpbar);
+                    jump = string.Format(mytd, jumpclass, jumpbar);
 
                 }
-                writer.Write(string.Format(pagertable,pageinfo, pagebutton,numericbutton));
+                writer.Write(string.Format(pagertable,pageinfo, pagebutton,jump));
             }
         }
         #endregion
@@ -786,12 +784,12 @@ namespace PagerComponent
         /// <returns></returns>
         private string ColorFormat(Color color)
         {
-            string ss = color.Name;
-            if (ss.ToUpper().StartsWith("FF"))
+            string name = color.Name;
+            if (name.ToUpper().StartsWith("FF"))
             {
-                ss = "#" + ss.Remove(0, 2);
+                name = "#" + name.Remove(0, 2);
             }
-            return ss;
+            return name;
         }
         /// <summary>
         /// 页面预呈现完成后

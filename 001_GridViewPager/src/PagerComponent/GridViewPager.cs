@@ -792,8 +792,7 @@ namespace PagerComponent
                  string str = Page.ResolveUrl(imageurl);
                  if (DesignMode)
                  {
-                     string str2 = ResolvePhysicalLocation(str);
-                     str = str2;
+                     str = ResolvePhysicalLocation(str);
                  }
                  writer.AddAttribute(HtmlTextWriterAttribute.Src, str);
              }
@@ -990,7 +989,7 @@ namespace PagerComponent
                     PageNav += string.Format(temploate, PageButtonTDAttr, RenderNumericButton());
                 }
 
-                PageNav += PageNav = string.Format(temploate, PageButtonTDAttr, "&nbsp;&nbsp;" + RenderNext() +
+                PageNav += string.Format(temploate, PageButtonTDAttr, "&nbsp;&nbsp;" + RenderNext() +
                     "&nbsp;&nbsp;" + RenderLast() + "&nbsp;&nbsp;"); 
 
                 if (ShowJumpButton)

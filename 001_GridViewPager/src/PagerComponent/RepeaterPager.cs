@@ -940,8 +940,7 @@ namespace PagerComponent
 
                 if (DesignMode)
                 {
-                    string _physicalpath = ResolvePhysicalLocation(_imgurl);
-                    _imgurl = _physicalpath;
+                    _imgurl = ResolvePhysicalLocation(_imgurl);
                 }
 
                 writer.AddAttribute(HtmlTextWriterAttribute.Src, _imgurl);
@@ -958,22 +957,22 @@ namespace PagerComponent
 
         private string BuildScript()
         {
-            StringBuilder strB_I = new StringBuilder();
-            strB_I.AppendLine("function CheckNum(evt) {");
-            strB_I.AppendLine("if((evt.keyCode >= 96 && evt.keyCode <= 105) ||");
-            strB_I.AppendLine("(evt.keyCode >= 48 && evt.keyCode <= 57)  ||");
-            strB_I.AppendLine("evt.keyCode == 8  || evt.keyCode == 37 ||");
-            strB_I.AppendLine("evt.keyCode == 38 || evt.keyCode == 39 ||");
-            strB_I.AppendLine("evt.keyCode == 40 || evt.keyCode == 13) ");
-            strB_I.AppendLine("{");
-            strB_I.AppendLine("if(evt.keyCode == 13)");
-            strB_I.AppendLine("{");
-            strB_I.AppendFormat("{0};", Page.ClientScript.GetPostBackEventReference(this, "jump"));
-            strB_I.AppendLine("}");
-            strB_I.AppendLine("return true;");
-            strB_I.AppendLine("}");
-            strB_I.AppendLine("else{ return false; } }");
-            return strB_I.ToString();
+            StringBuilder sb = new StringBuilder();
+            sb.AppendLine("function CheckNum(evt) {");
+            sb.AppendLine("if((evt.keyCode >= 96 && evt.keyCode <= 105) ||");
+            sb.AppendLine("(evt.keyCode >= 48 && evt.keyCode <= 57)  ||");
+            sb.AppendLine("evt.keyCode == 8  || evt.keyCode == 37 ||");
+            sb.AppendLine("evt.keyCode == 38 || evt.keyCode == 39 ||");
+            sb.AppendLine("evt.keyCode == 40 || evt.keyCode == 13) ");
+            sb.AppendLine("{");
+            sb.AppendLine("if(evt.keyCode == 13)");
+            sb.AppendLine("{");
+            sb.AppendFormat("{0};", Page.ClientScript.GetPostBackEventReference(this, "jump"));
+            sb.AppendLine("}");
+            sb.AppendLine("return true;");
+            sb.AppendLine("}");
+            sb.AppendLine("else{ return false; } }");
+            return sb.ToString();
         }
 
         private string RenderNumericButton()
@@ -988,8 +987,8 @@ namespace PagerComponent
 
             last += FirstNumericButton;
 
-            int tmp = (PageViewCount % ShowNumericButtonAmount);
-            if (!(((tmp == 0) || (PageViewIndex <= (PageViewCount - tmp - 1) + NumericButtonJumpIndex) || (PageViewIndex >= PageViewCount)) && (last < PageViewCount)))
+            int surplus = (PageViewCount % ShowNumericButtonAmount);
+            if (!(((surplus == 0) || (PageViewIndex <= (PageViewCount - surplus - 1) + NumericButtonJumpIndex) || (PageViewIndex >= PageViewCount)) && (last < PageViewCount)))
             {
                 last = PageViewCount;
             }
@@ -1166,26 +1165,26 @@ namespace PagerComponent
                     PageViewIndex = PageViewIndex - 1;
                 }
 
-                string formatTableX = string.Format(@"<div {0}>", "class=\"" + PagerCssClass + "\"");
-                formatTableX += string.Format(@"<table width=""{0}"" cellspacing=""0"" cellpadding=""0"" border=""0""><tr>", Width.ToString());
-                formatTableX = formatTableX + ContentPosition + "</tr></table></div>";
+                string container = string.Format(@"<div {0}>", "class=\"" + PagerCssClass + "\"");
+                container += string.Format(@"<table width=""{0}"" cellspacing=""0"" cellpadding=""0"" border=""0""><tr>", Width.ToString());
+                container = container + ContentPosition + "</tr></table></div>";
 
                 string itemFormat = "<td {0}>{1}</td>";
 
-                string td_1 = string.Empty;
-                string td_2 = string.Empty;
-                string td_3 = string.Empty;
+                string pageInfo = string.Empty;
+                string pageButton = string.Empty;
+                string jump = string.Empty;
 
-                td_1 = string.Format(itemFormat, PageInfoTDAttr, "&nbsp;&nbsp;" + RenderPageNow() + "/" + RenderPageRow() + "&nbsp;&nbsp;");
+                pageInfo = string.Format(itemFormat, PageInfoTDAttr, "&nbsp;&nbsp;" + RenderPageNow() + "/" + RenderPageRow() + "&nbsp;&nbsp;");
 
-                td_2 = string.Format(itemFormat, PageButtonTDAttr, "&nbsp;&nbsp;" + RenderFirst() + "&nbsp;&nbsp;" + RenderBack() + "&nbsp;&nbsp;");
+                pageButton = string.Format(itemFormat, PageButtonTDAttr, "&nbsp;&nbsp;" + RenderFirst() + "&nbsp;&nbsp;" + RenderBack() + "&nbsp;&nbsp;");
 
                 if (ShowNumericButton)
                 {
-                    td_2 += string.Format(itemFormat, PageButtonTDAttr, RenderNumericButton());
+                    pageButton += string.Format(itemFormat, PageButtonTDAttr, RenderNumericButton());
                 }
 
-                td_2 += string.Format(itemFormat, PageButtonTDAttr, "&nbsp;&nbsp;" + RenderNext() + "&nbsp;&nbsp;" + RenderLast() + "&nbsp;&nbsp;");
+                pageButton += string.Format(itemFormat, PageButtonTDAttr, "&nbsp;&nbsp;" + RenderNext() + "&nbsp;&nbsp;" + RenderLast() + "&nbsp;&nbsp;");
 
                 if (ShowJumpButton)
                 {
@@ -1203,9 +1202,9 @@ namespace PagerComponent
                     }
 
                     string joinString = textBox + "&nbsp" + buttonBox;
-                    td_3 = string.Format(itemFormat, textBoxCss, joinString);
+                    jump = string.Format(itemFormat, textBoxCss, joinString);
                 }
-                writer.Write(string.Format(formatTableX, td_1, td_2, td_3));
+                writer.Write(string.Format(container, pageInfo, pageButton, jump));
             }
         }
 
