@@ -11,7 +11,7 @@ using Xunit;
 namespace PagerComponent.Tests
 {
     /// <summary>
-    /// 三个分页控件共有的作业 (P1-P7), 每个测试对三个控件各跑一次; P9 只属于 GridViewPager
+    /// 三个分页控件共有的功能, 每个测试对三个控件各跑一次; 鼠标悬停行变色只属于 GridViewPager
     /// </summary>
     public class PagerTests
     {

@@ -13,7 +13,7 @@ using Xunit;
 namespace PayGateSign.Tests
 {
     /// <summary>
-    /// A10: API 日志写入 logPath, 跨日后滚动为带日期的文件; setLogger 换入调用方的日志记录器
+    /// API 日志写入 logPath, 跨日后滚动为带日期的文件; setLogger 换入调用方的日志记录器
     /// </summary>
     public class LogTests
     {

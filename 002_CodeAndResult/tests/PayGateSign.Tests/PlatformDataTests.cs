@@ -12,7 +12,7 @@ using Xunit;
 namespace PayGateSign.Tests
 {
     /// <summary>
-    /// A3-A6: 平台的应答与通知 (以平台私钥签名) 的解析与验签, 以及商户对通知的应答
+    /// 平台的应答与通知 (以平台私钥签名) 的解析与验签, 以及商户对通知的应答
     /// </summary>
     public class PlatformDataTests
     {

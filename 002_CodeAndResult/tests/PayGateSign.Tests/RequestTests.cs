@@ -13,7 +13,7 @@ using Xunit;
 namespace PayGateSign.Tests
 {
     /// <summary>
-    /// A2: 商户请求 (GET 与 POST), 以商户私钥签名, 加密字段以平台证书加密
+    /// 商户请求 (GET 与 POST), 以商户私钥签名, 加密字段以平台证书加密
     /// </summary>
     public class RequestTests
     {

@@ -10,7 +10,7 @@ using Xunit;
 namespace PayGateSign.Tests
 {
     /// <summary>
-    /// A1 与程序的启动: PayGateSign.exe 以自己的 UMPAYCONFIG 运行, 对面是平台替身
+    /// ApiInit.init 与程序的启动: PayGateSign.exe 以自己的 UMPAYCONFIG 运行, 对面是平台替身
     /// </summary>
     public class StartTests : IDisposable
     {

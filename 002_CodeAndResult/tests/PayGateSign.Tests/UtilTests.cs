@@ -12,7 +12,7 @@ using Xunit;
 namespace PayGateSign.Tests
 {
     /// <summary>
-    /// A7 扩展字段, A8 加密与解密
+    /// 扩展字段, 加密与解密
     /// </summary>
     public class UtilTests
     {
